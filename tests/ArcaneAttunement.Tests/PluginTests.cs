@@ -128,6 +128,10 @@ namespace ArcaneAttunement.Tests
             {
                 Assert.Equal(40f, Eitr(local));
                 Assert.Equal(1f, Multiplier(local, 1f));
+
+                // A new start turns the bonus on again; its failure is not logged a second time.
+                Start();
+                Assert.Equal(40f, Eitr(local));
             }
             finally
             {
