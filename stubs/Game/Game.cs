@@ -68,7 +68,6 @@ public class Skills
 {
     public enum SkillType
     {
-        None,
         ElementalMagic,
         BloodMagic
     }
