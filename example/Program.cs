@@ -11,6 +11,8 @@ if (args.Length < 2)
     return 1;
 }
 
+var elementalLevel = float.Parse(args[0], CultureInfo.InvariantCulture);
+var bloodLevel = float.Parse(args[1], CultureInfo.InvariantCulture);
 var plugin = new GameObject().AddComponent<Plugin>();
 
 var local = NewPlayer();
@@ -29,8 +31,8 @@ return 0;
 Player NewPlayer()
 {
     var player = new GameObject().AddComponent<Player>();
-    player.GetSkills().SetSkillLevel(Skills.SkillType.ElementalMagic, float.Parse(args[0], CultureInfo.InvariantCulture));
-    player.GetSkills().SetSkillLevel(Skills.SkillType.BloodMagic, float.Parse(args[1], CultureInfo.InvariantCulture));
+    player.GetSkills().SetSkillLevel(Skills.SkillType.ElementalMagic, elementalLevel);
+    player.GetSkills().SetSkillLevel(Skills.SkillType.BloodMagic, bloodLevel);
     player.EatFood(new Player.Food { m_health = 10f, m_stamina = 10f, m_eitr = 40f });
     return player;
 }

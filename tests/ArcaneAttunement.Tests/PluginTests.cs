@@ -40,9 +40,10 @@ namespace ArcaneAttunement.Tests
         public void Start_WritesDefaultsPatchesAndLogsRates()
         {
             Start();
+            var config = File.ReadAllText(ConfigPath);
 
-            Assert.Contains("Enabled = true", File.ReadAllText(ConfigPath));
-            Assert.Contains("Preset = Balanced", File.ReadAllText(ConfigPath));
+            Assert.Contains("Enabled = true", config);
+            Assert.Contains("Preset = Balanced", config);
             Assert.True(Harmony.HasAnyPatches(Plugin.Guid));
             Assert.Equal(1, LogLines("Arcane Attunement 1.0.3 (Balanced): 1.0 Eitr/level, +2.0% Eitr regen per 5 levels."));
         }
