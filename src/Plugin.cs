@@ -1,10 +1,8 @@
 using System;
 using System.Threading;
 using BepInEx;
-using BepInEx.Configuration;
 using BepInEx.Logging;
 using HarmonyLib;
-using UnityEngine;
 
 namespace ArcaneAttunement
 {
